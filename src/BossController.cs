@@ -42,7 +42,7 @@ public class BossController : MonoBehaviour
 
         // Normalizing makes the speed maxSpeed whatever the random components are; only the
         // direction is random.
-        Vector2 direction = new Vector3(Random.Range(-Mathf.Infinity, Mathf.Infinity), Random.Range(-Mathf.Infinity, Mathf.Infinity));
+        Vector2 direction = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
         direction.Normalize();
         rb.velocity = maxSpeed * direction;
     }
@@ -65,7 +65,7 @@ public class BossController : MonoBehaviour
             Debug.Log("boss dying");
             StartCoroutine(Die());
         } else if (isGrounded) {
-            Vector2 direction = new Vector3(Random.Range(-Mathf.Infinity, Mathf.Infinity), Random.Range(-Mathf.Infinity, Mathf.Infinity));
+            Vector2 direction = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
             direction.Normalize();
             rb.velocity = maxSpeed * direction;
         }
@@ -130,8 +130,7 @@ public class BossController : MonoBehaviour
             } else {
                 float direction = Mathf.Sign(collision.transform.position.x - transform.position.x);
                 Debug.Log("Applying knockback in "+direction+" direction");
-                // otherRigidbody is the boss's own body in this callback.
-                collision.otherRigidbody.AddForce(new Vector2(direction * collisionKnockback,0), ForceMode2D.Force);
+                collision.rigidbody.AddForce(new Vector2(direction * collisionKnockback,0), ForceMode2D.Force);
                 collision.gameObject.GetComponent<Health>().TakeDamage(damageStrength);
             }
         }

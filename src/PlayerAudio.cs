@@ -41,12 +41,11 @@ public class PlayerAudio : MonoBehaviour
         } else if (pc.isSliding) {
             playerSlide.Play();
         } else if (rb.velocity.y > 0) {
-            // Plays the fall sound only while the jump sound is still playing.
             if (!playerJump.isPlaying) {
                 playerJump.Play();
-            } else {
-                playerFall.Play();
             }
+        } else {
+            playerFall.Play();
         }
     }
 }

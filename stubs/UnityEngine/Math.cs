@@ -72,7 +72,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Infinity = float.PositiveInfinity;
         public static float Sign(float f) => f >= 0 ? 1 : -1;
         public static float Abs(float f) => Math.Abs(f);
         public static float Min(float a, float b) => Math.Min(a, b);

@@ -46,8 +46,6 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         /// <summary>The other's body.</summary>
         public Rigidbody2D rigidbody;
-        /// <summary>The receiver's own body.</summary>
-        public Rigidbody2D otherRigidbody;
     }
 
     public struct RaycastHit2D
@@ -131,8 +129,8 @@ namespace UnityEngine
                     }
                     else
                     {
-                        Tell(a, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject, rigidbody = b.attachedRigidbody, otherRigidbody = a.attachedRigidbody });
-                        Tell(b, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject, rigidbody = a.attachedRigidbody, otherRigidbody = b.attachedRigidbody });
+                        Tell(a, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject, rigidbody = b.attachedRigidbody });
+                        Tell(b, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject, rigidbody = a.attachedRigidbody });
                     }
                 }
             }
