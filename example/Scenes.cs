@@ -21,9 +21,9 @@ public static class Scenes
                 Platform("Ground", 25, -1, 70, 2);
                 Platform("Wall", 12, 1.5f, 1, 3);
                 Player(0, 1);
-                Raven(20, 3.5f);
+                Raven(20, 1.2f);
                 Umibozu(30, 0.75f);
-                Box<Collider2D>("Oracle", 45, 1.5f, 1, 3, true).gameObject.AddComponent<OracleController>();
+                Oracle(45);
                 KillZone();
                 break;
             case 3:
@@ -65,6 +65,8 @@ public static class Scenes
         return go;
     }
 
+    public static void Oracle(float x) => Box<Collider2D>("Oracle", x, 1.5f, 1, 3, true).gameObject.AddComponent<OracleController>();
+
     public static void KillZone() => Box<Collider2D>("KillZone", 0, -10, 400, 2, true).gameObject.AddComponent<LevelController>();
 
     static GameObject Child(GameObject parent, string name, float dx, float dy)
@@ -90,7 +92,7 @@ public static class Scenes
         Set(AddHealth(go, 3), new { healthUIController = hearts });
         Set(go.AddComponent<PlayerController>(), new
         {
-            aerialControl = 0.5f, wallPushForce = 6f, jumpForce = 12f, runForce = 1f, maxSpeed = 6f,
+            aerialControl = 0.5f, wallPushForce = 6f, jumpForce = 9f, runForce = 1f, maxSpeed = 6f,
             wallSlidingSpeed = 2f, maxFallingSpeed = 15f, dashingPower = 15f, dashingTime = 0.2f, dashingCooldown = 1f,
             damageTime = 1f, deathTime = 1f, meleeAttackTime = 0.3f, rangedAttackTime = 0.5f, meleeAttackRange = 1.5f,
             meleeAttackStrength = 1, damageKnockback = 300f, trailRenderer = go.AddComponent<TrailRenderer>(),
