@@ -94,7 +94,7 @@ public static class Scenes
         {
             aerialControl = 0.5f, wallPushForce = 6f, jumpForce = 9f, runForce = 1f, maxSpeed = 6f,
             wallSlidingSpeed = 2f, maxFallingSpeed = 15f, dashingPower = 15f, dashingTime = 0.2f, dashingCooldown = 1f,
-            damageTime = 1f, deathTime = 1f, meleeAttackTime = 0.3f, rangedAttackTime = 0.5f, meleeAttackRange = 1.5f,
+            damageTime = 0.5f, deathTime = 1f, meleeAttackTime = 0.3f, rangedAttackTime = 0.5f, meleeAttackRange = 1.5f,
             meleeAttackStrength = 1, damageKnockback = 300f, trailRenderer = go.AddComponent<TrailRenderer>(),
             player = (LayerMask)(1 << PlayerLayer), platform = (LayerMask)(1 << PlatformLayer),
         });
@@ -129,7 +129,7 @@ public static class Scenes
 
     public static GameObject Raven(float x, float y)
     {
-        var go = Enemy<Collider2D>("Raven", x, y, 1, 1, 2, true);
+        var go = Enemy<Collider2D>("Raven", x, y, 1, 1, 1, true);
         Set(go.AddComponent<RavenController>(), new { bullet = Bullet(5f), bulletPos = Child(go, "BulletPos", 0, -0.7f).transform, launch = Sound(go, "launch") });
         go.AddComponent<RavenAnimation>();
         Set(go.AddComponent<RavenAudio>(), new { ravenFly = Sound(go, "fly") });

@@ -14,6 +14,7 @@ namespace UnityEngine
         internal bool destroyed;
 
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
+        public override string ToString() => $"{name} ({GetType().FullName})";
 
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object o) => Engine.destroying.Add(o);
