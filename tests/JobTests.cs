@@ -48,6 +48,14 @@ public class JobTests
 
     static int Hearts(string name) => GameObject.Find("Hearts").transform.Cast<Transform>().Count(t => t.gameObject.name == name);
 
+    static void DiesAndNoSceneLoads(GameObject enemy, float deathTime)
+    {
+        enemy.GetComponent<Health>().TakeDamage(2);
+        Run((int)(deathTime * Second) + 1);
+        Assert.False(enemy);
+        Assert.Equal(4, Scene);
+    }
+
     [Fact]
     public void ButtonsLoadTheirScenes()
     {
@@ -225,10 +233,7 @@ public class JobTests
         Run(2 * Second);
         Assert.False(rc.isAttacking);
         Assert.Equal(2, Sound(raven, "launch").plays);
-        raven.GetComponent<Health>().TakeDamage(2);
-        Run((int)(rc.deathTime * Second) + 1);
-        Assert.False(raven);
-        Assert.Equal(4, Scene);
+        DiesAndNoSceneLoads(raven, rc.deathTime);
     }
 
     [Fact]
@@ -266,10 +271,7 @@ public class JobTests
         Assert.Equal("umibozu-charge", State(umibozu));
         Assert.True(Sound(umibozu, "charge").plays > 0);
         Assert.Equal(2, player.GetComponent<Health>().health);
-        umibozu.GetComponent<Health>().TakeDamage(2);
-        Run((int)(uc.deathTime * Second) + 1);
-        Assert.False(umibozu);
-        Assert.Equal(4, Scene);
+        DiesAndNoSceneLoads(umibozu, uc.deathTime);
     }
 
     [Fact]

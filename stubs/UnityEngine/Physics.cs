@@ -56,7 +56,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const float Gravity = 9.81f, Friction = 0.4f, Contact = 0.001f;
+        const float Gravity = 9.81f, Friction = 0.4f, Contact = 0.001f;
         static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
         static List<Collider2D> Colliders() => Engine.objects.SelectMany(o => o.components.OfType<Collider2D>()).ToList();
