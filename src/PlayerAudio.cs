@@ -35,7 +35,7 @@ public class PlayerAudio : MonoBehaviour
                 playerAttack.Play();
             }
         } else if (pc.isGrounded) {
-            if (pc.isHorizontalInput) {
+            if (pc.isHorizontalInput && !playerRun.isPlaying) {
                 playerRun.Play();
             }
         } else if (pc.isSliding) {

@@ -24,8 +24,9 @@ public class UmibozuAudio : MonoBehaviour
         } else if (hc.isDead) {
             Debug.Log("playing death");
         } else if (uc.isAttacking) {
-            // Restarted every frame while attacking, so only the start of the clip is heard.
-            umibozuCharge.Play();
+            if (!umibozuCharge.isPlaying) {
+                umibozuCharge.Play();
+            }
         } else {
             if (!umibozuWalk.isPlaying) {
                 umibozuWalk.Play();

@@ -200,7 +200,7 @@ public class JobTests
         var player = Flat();
         Run(10, 1);
         Assert.Equal("player-run", State(player));
-        Assert.True(Sound(player, "run").plays > 0);
+        Assert.Equal(1, Sound(player, "run").plays);
         Run(Second);
         Assert.Equal("player-idle", State(player));
         Run(3, 0, KeyCode.Space);
@@ -269,7 +269,8 @@ public class JobTests
         Run(3 * Second);
         Assert.True(uc.isAttacking);
         Assert.Equal("umibozu-charge", State(umibozu));
-        Assert.True(Sound(umibozu, "charge").plays > 0);
+        // Three seconds hold at most six plays of the half-second clip.
+        Assert.InRange(Sound(umibozu, "charge").plays, 1, 6);
         Assert.Equal(2, player.GetComponent<Health>().health);
         DiesAndNoSceneLoads(umibozu, uc.deathTime);
     }
