@@ -86,8 +86,8 @@ public class BossController : MonoBehaviour
 
     private bool Grounded() {
         // The box is shrunk by 0.1 on each axis so a wall touching the side does not count as
-        // ground.
-        RaycastHit2D boxRaycast = Physics2D.BoxCast(pc.bounds.center, pc.bounds.size - new Vector3(0.1f, 0.1f), 0f, Vector2.down, 0.1f);
+        // ground. The boss's own layer is left out, as the box starts inside the boss's collider.
+        RaycastHit2D boxRaycast = Physics2D.BoxCast(pc.bounds.center, pc.bounds.size - new Vector3(0.1f, 0.1f), 0f, Vector2.down, 0.1f, ~(1 << gameObject.layer));
         // Only objects tagged "Platform" count; other colliders below do not ground the boss.
         return boxRaycast && boxRaycast.collider.gameObject.tag == "Platform";
     }
