@@ -374,18 +374,18 @@ public class PlayerController : MonoBehaviour
 
     void OnDrawGizmos()
     {
-        CapsuleCollider2D bc = gameObject.GetComponent<CapsuleCollider2D>();
+        CapsuleCollider2D capsule = gameObject.GetComponent<CapsuleCollider2D>();
         Vector3 direction = transform.localScale.x * Vector2.right;
 
         // Debug Attack Raycast
         Gizmos.color = Color.green;
         // The line is scaled by 0.25 and starts at the centre, so it shows only part of the real
         // ray.
-        Gizmos.DrawLine(bc.bounds.center, bc.bounds.center + ((bc.bounds.size.x / (Mathf.Abs(transform.lossyScale.x) * 2)) + meleeAttackRange) * 0.25f * direction);
+        Gizmos.DrawLine(capsule.bounds.center, capsule.bounds.center + ((capsule.bounds.size.x / (Mathf.Abs(transform.lossyScale.x) * 2)) + meleeAttackRange) * 0.25f * direction);
 
         // Debug Wall jumping raycast
         Gizmos.color = Color.blue;
-        Gizmos.DrawLine(bc.bounds.center, bc.bounds.center + ((bc.bounds.size.x / (Mathf.Abs(transform.lossyScale.x) * 2)) + 0.4f) * 0.25f * direction);
+        Gizmos.DrawLine(capsule.bounds.center, capsule.bounds.center + ((capsule.bounds.size.x / (Mathf.Abs(transform.lossyScale.x) * 2)) + 0.4f) * 0.25f * direction);
 
 
         Gizmos.color = Color.white;
